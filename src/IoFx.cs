@@ -351,15 +351,15 @@ namespace syntax
 
             // Assure separator at the end
             sourcePath
-                = sourcePath.EndsWith("\\")
+                = sourcePath.EndsWith(Path.DirectorySeparatorChar)
                     ? sourcePath
-                    : sourcePath + "\\";
-            // With a trailing backslash on both paths, file and folder names can be joined below
-            // by plain concatenation.
+                    : sourcePath + Path.DirectorySeparatorChar;
+            // With the platform's separator at the end of both paths, file and folder names can be
+            // joined below by plain concatenation.
             destinationPath
-                = destinationPath.EndsWith("\\")
+                = destinationPath.EndsWith(Path.DirectorySeparatorChar)
                     ? destinationPath
-                    : destinationPath + "\\";
+                    : destinationPath + Path.DirectorySeparatorChar;
 
             // A source directory that does not exist copies nothing and still returns true.
             if (Directory.Exists(sourcePath))
