@@ -32,14 +32,15 @@ namespace syntax
                 Console.WriteLine("Both reads agree: " + (reader.ReadToEnd() == text));
             }
 
-            string folder = Path.GetFullPath(args[0]);
+            string folder = Path.TrimEndingDirectorySeparator(Path.GetFullPath(args[0]));
             string file = Path.Combine(folder, "greeting.txt");
             IoFx.CreateDirectoryIfNonexistent(folder);
             IoFx.GenerateFile(file, text, false);
             IoFx.ReplaceInFile(file, "world", "library");
 
             IoFx.CopyDirectory(folder, folder + "-copy", true, true);
-            Console.Write(IoFx.GetFileContent(Path.Combine(folder + "-copy", "greeting.txt"), false));
+            string copy = Path.Combine(folder + "-copy", "greeting.txt");
+            Console.Write(IoFx.GetFileContent(copy, false));
             return 0;
         }
     }

@@ -24,14 +24,16 @@ namespace syntax
         }
 
         /// <summary>
-        /// The manifest name is found by type, assembly or assembly name; an unknown one gives null.
+        /// The manifest name is found by type, assembly or assembly name; an unknown one gives
+        /// null.
         /// </summary>
         [Fact]
         public void EmbeddedResourceQuery_ReadsByEachFormOrGivesNull()
         {
             IEmbeddedResourceQuery query = new EmbeddedResourceQuery();
 
-            Assert.Equal("embedded text", ReadText(query.Read<EmbeddedResourceQueryTests>("Data.x.txt")));
+            Assert.Equal("embedded text",
+                ReadText(query.Read<EmbeddedResourceQueryTests>("Data.x.txt")));
             Assert.Equal("embedded text", ReadText(query.Read(TestAssembly, "Data.x.txt")));
             Assert.Equal("embedded text", ReadText(query.Read("syntax.Tests", "Data.x.txt")));
             Assert.Null(query.Read(TestAssembly, "Data.none.txt"));
@@ -52,10 +54,12 @@ namespace syntax
 
             foreach (IEmbeddedResourceQuery query in queries)
             {
-                Assert.Equal("embedded text", ReadText(query.Read<EmbeddedResourceQueryTests>("Data/x.txt")));
+                Assert.Equal("embedded text",
+                    ReadText(query.Read<EmbeddedResourceQueryTests>("Data/x.txt")));
                 Assert.Equal("embedded text", ReadText(query.Read(TestAssembly, "Data.x.txt")));
                 Assert.Equal("embedded text", ReadText(query.Read("syntax.Tests", "Data/x.txt")));
-                Assert.Throws<FileNotFoundException>(() => query.Read(TestAssembly, "Data/none.txt"));
+                Assert.Throws<FileNotFoundException>(
+                    () => query.Read(TestAssembly, "Data/none.txt"));
             }
         }
     }
