@@ -35,9 +35,7 @@ namespace syntax
 
         public Stream Read<T>(string resource)
         {
-            Assembly assembly
-                = typeof(T).Assembly;
-            return ReadInternal(assembly, resource);
+            return ReadInternal(typeof(T).Assembly, resource);
         }
 
         public Stream Read(Assembly assembly, string resource)

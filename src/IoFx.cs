@@ -506,7 +506,7 @@ namespace syntax
                         .Single(
                             str => str
                                 .EndsWith(
-                                    resourceName))!;
+                                    resourceName));
             }
         }
 
