@@ -223,8 +223,6 @@ namespace syntax
             // This overload has no existence check and no catch, so a missing file or a read error
             // throws straight to the caller. The given encoding applies only when the file has no
             // byte-order mark, because StreamReader detects one by default.
-            string content = string.Empty;
-
             using
                 (
                 StreamReader
@@ -233,10 +231,8 @@ namespace syntax
                             encoding)
                 )
             {
-                content = sr.ReadToEnd();
+                return sr.ReadToEnd();
             }
-
-            return content;
         }
 
         /// <summary>
