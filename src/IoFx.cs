@@ -425,7 +425,7 @@ namespace syntax
             bool isResourceNameFullyQualified,
             bool swallowExceptions = false)
         {
-            // An embedded resource named "MyFile.txt" that is placed directly inside the '
+            // An embedded resource named "MyFile.txt" that is placed directly inside the
             // Resources folder of the MyProject project will be named "MyProject.Resources.MyFile.txt"
             assembly
                 = assembly
